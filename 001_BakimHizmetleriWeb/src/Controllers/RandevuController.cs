@@ -1,0 +1,20 @@
+using BakimHizmetleri.Models.DTOS.RandevuDto;
+using BakimHizmetleri.Services;
+using Microsoft.AspNetCore.Mvc;
+
+namespace BakimHizmetleri.Web.Controllers
+{
+    [ApiController]
+    [Route("api/[controller]")]
+    public partial class RandevuController : ControllerBase
+    {
+        // Tüm randevuları getir
+        [HttpGet]
+        public async Task<ActionResult<List<RandevuDto>>> GetAll()
+        {
+            var randevular = await _randevuService.GetAllAsync();
+            return Ok(randevular);
+        }
+
+    }
+}
