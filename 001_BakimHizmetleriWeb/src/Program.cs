@@ -1,8 +1,11 @@
 using Microsoft.EntityFrameworkCore;
-using BakimHizmetleri.Data.Context;
+using BakimHizmetleri.Data.Repository;
+using BakimHizmetleri.Data.Repository.IRepository;
 using BakimHizmetleri.Services;
-using BakimHizmetleri.Models.ModelMap;
-using AutoMapper;
+using BakimHizmetleri.Services.Implementations;
+using BakimHizmetleri.Services.Interfaces;
+using BakimHizmetleri.Services.IServices;
+using System.Text.Json.Serialization;
 
 namespace BakimHizmetleri.Web
 {
@@ -10,26 +13,37 @@ namespace BakimHizmetleri.Web
 	{
 		public static void Main(string[] args)
 		{
+			// Entities carry local DateTime.Now values: store them as timestamp without time zone.
+			AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
+
 			var builder = WebApplication.CreateBuilder(args);
 
-			builder.Services.AddControllers();
+			builder.Services.AddControllers()
+				.AddJsonOptions(o => o.JsonSerializerOptions.ReferenceHandler = ReferenceHandler.IgnoreCycles);
 
 			// Connection String
 			var connectionstring = builder.Configuration.GetConnectionString("DefaultConnection");
 			
-			builder.Services.AddDbContext<ApplicationDBContext>(options =>
+			builder.Services.AddDbContext<ApplicationDbContext>(options =>
 			 options.UseNpgsql(connectionstring));
 
 			builder.Services.AddSwaggerGen();
 
-			builder.Services.AddTransient<IRepository, EntityFrameworkRepository>();
-
-			builder.Services.AddAutoMapper(typeof(PersonelMapping));
-			builder.Services.AddAutoMapper(typeof(RandevuMapping));
-			builder.Services.AddAutoMapper(typeof(AsansorMapping));
-			builder.Services.AddAutoMapper(typeof(MasrafMapping));
+			builder.Services.AddTransient<IUnitOfWork, UnitOfWork>();
+			builder.Services.AddScoped<IPersonelService, PersonelService>();
+			builder.Services.AddScoped<IYasliService, YasliService>();
+			builder.Services.AddScoped<IYasliDetayService, YasliDetayService>();
+			builder.Services.AddScoped<IYasliOncelikService, YasliOncelikService>();
+			builder.Services.AddScoped<IRandevuService, RandevuService>();
+			builder.Services.AddScoped<PersonelAtamaService>();
 
 			var app = builder.Build();
+
+			// Schema from the model
+			using (var scope = app.Services.CreateScope())
+			{
+				scope.ServiceProvider.GetRequiredService<ApplicationDbContext>().Database.EnsureCreated();
+			}
 
 			// Temel middleware
 			app.UseHttpsRedirection();

@@ -1,6 +1,5 @@
 using BakimHizmetleri.Models.DTOS.PersonelDto;
 using BakimHizmetleri.Models.DTOS.YasliDto;
-using BakimHizmetleri.WebMVC.Models;
 using Microsoft.AspNetCore.Mvc;
 using System.Net.Http.Json;
 

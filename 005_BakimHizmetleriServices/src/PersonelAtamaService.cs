@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using BakimHizmetleri.Data.Repository;
 using BakimHizmetleri.Models;
+using BakimHizmetleri.Business.Mappings;
+using BakimHizmetleri.Models.DTOS.YasliDto;
 
 namespace BakimHizmetleri.Services
 {
@@ -140,6 +142,25 @@ namespace BakimHizmetleri.Services
             // Each appointment is saved on its own, so an exception here comes from this single
             // row.
             await _context.SaveChangesAsync();
+        }
+
+        // Gelecek haftanın pazartesisinden itibaren tüm aktif yaşlılara atama
+        public async Task GelecekHaftayaGrupAtamaYapAsync()
+        {
+            var bugun = DateTime.Today;
+            int gun = ((int)DayOfWeek.Monday - (int)bugun.DayOfWeek + 7) % 7;
+            var haftaBasi = bugun.AddDays(gun == 0 ? 7 : gun);
+            var yaslilar = await _context.Yaslilar.Include(y => y.YasliOncelikler).Where(y => y.Aktif).ToListAsync();
+            await HaftalikOtomatikAtamaAsync(yaslilar, haftaBasi);
+        }
+
+        // Personele aktif olarak atanmış yaşlılar
+        public async Task<List<YasliDto>> GetPersonelYaslilariAsync(int personelId)
+        {
+            var yaslilar = await _context.Yaslilar
+                .Where(y => y.PersonelYasliAtamalari.Any(py => py.PersonelId == personelId && py.Aktif))
+                .ToListAsync();
+            return yaslilar.Select(y => y.ToDto()).ToList();
         }
 
         // Haftalık otomatik atama ve randevu

@@ -1,5 +1,8 @@
 using BakimHizmetleri.Models.DTOS.PersonelDto;
+using BakimHizmetleri.Models.DTOS.RandevuDto;
+using BakimHizmetleri.Models.DTOS.YasliDto;
 using BakimHizmetleri.Services;
+using BakimHizmetleri.Services.IServices;
 using Microsoft.AspNetCore.Mvc;
 
 namespace BakimHizmetleri.Web.Controllers
@@ -8,6 +11,13 @@ namespace BakimHizmetleri.Web.Controllers
     [Route("api/[controller]")]
     public partial class PersonelController : ControllerBase
     {
+        private readonly IPersonelService _personelService;
+
+        public PersonelController(IPersonelService personelService)
+        {
+            _personelService = personelService;
+        }
+
         // Tüm personelleri getir
         [HttpGet]
         public async Task<ActionResult<List<PersonelListDto>>> GetAll()
@@ -84,10 +94,19 @@ namespace BakimHizmetleri.Web.Controllers
         [HttpPost("login")]
         public async Task<ActionResult> Login([FromBody] PersonelLoginDto loginDto)
         {
-            var authResult = await _personelService.LoginAsync(loginDto);
+            bool authResult;
+            try
+            {
+                authResult = await _personelService.LoginAsync(loginDto, HttpContext.Connection.RemoteIpAddress?.ToString());
+            }
+            catch (InvalidOperationException ex)
+            {
+                // İlk giriş yapılmamış
+                return Unauthorized(new { message = ex.Message });
+            }
 
-            if (!authResult.Success)
-                return Unauthorized(new { message = authResult.ErrorMessage });
+            if (!authResult)
+                return Unauthorized(new { message = "E-posta veya şifre hatalı ya da hesap aktif değil." });
 
             return Ok(authResult);
         }
@@ -104,7 +123,7 @@ namespace BakimHizmetleri.Web.Controllers
         [HttpPost("sifre-sifirla")]
         public async Task<ActionResult> SifreSifirla([FromBody] PersonelSifreSifirlaDto sifreDto)
         {
-            await _personelService.SifreSifirlaIstegiAsync(sifreDto);
+            await _personelService.SifreSifirlaAsync(sifreDto.Email);
             return Ok(new { message = "Şifre sıfırlama kodu e-posta adresinize gönderildi" });
         }
 
@@ -162,6 +181,30 @@ namespace BakimHizmetleri.Web.Controllers
         {
             var exists = await _personelService.SicilNoExistsAsync(sicilNo, excludeId);
             return Ok(exists);
+        }
+
+        // Personel arama
+        [HttpGet("search")]
+        public async Task<ActionResult<List<PersonelListDto>>> Search([FromQuery] string q)
+        {
+            var personeller = await _personelService.GetAllWithFilterAsync(new PersonelFilterDto { SearchTerm = q });
+            return Ok(personeller);
+        }
+
+        // Personele atanmış yaşlılar
+        [HttpGet("{id}/yaslilar")]
+        public async Task<ActionResult<List<YasliDto>>> GetYaslilar(int id, [FromServices] PersonelAtamaService atamaService)
+        {
+            var yaslilar = await atamaService.GetPersonelYaslilariAsync(id);
+            return Ok(yaslilar);
+        }
+
+        // Personelin randevuları
+        [HttpGet("{id}/randevular")]
+        public async Task<ActionResult<List<RandevuDto>>> GetRandevular(int id, [FromServices] IRandevuService randevuService)
+        {
+            var randevular = await randevuService.GetAllAsync(personelId: id);
+            return Ok(randevular);
         }
 
         // İlk giriş ayarları

@@ -8,6 +8,13 @@ namespace BakimHizmetleri.Web.Controllers
     [Route("api/[controller]")]
     public partial class RandevuController : ControllerBase
     {
+        private readonly IRandevuService _randevuService;
+
+        public RandevuController(IRandevuService randevuService)
+        {
+            _randevuService = randevuService;
+        }
+
         // Tüm randevuları getir
         [HttpGet]
         public async Task<ActionResult<List<RandevuDto>>> GetAll()

@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using BakimHizmetleri.Data.Context;
 using BakimHizmetleri.Models.DTOS.YasliDto;
 using BakimHizmetleri.Models.DTOS.YasliDetayDto;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using BakimHizmetleri.Models;
+using BakimHizmetleri.Services.Interfaces;
 
 namespace BakimHizmetleri.Web.Controllers
 {
@@ -15,6 +15,13 @@ namespace BakimHizmetleri.Web.Controllers
     [Route("api/[controller]")]
     public class YasliController : ControllerBase
     {
+        private readonly IYasliService _yasliService;
+
+        public YasliController(IYasliService yasliService)
+        {
+            _yasliService = yasliService;
+        }
+
         [HttpGet]
         public async Task<IActionResult> GetAll()
         {
@@ -22,7 +29,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.GetAll<Yasli>(yas => yas.YasliId, new { browserheader, userheader, apiheader }));
+            return Ok(await _yasliService.GetAllWithKategoriAsync());
         }
 
         [HttpGet("{id}")]
@@ -32,7 +39,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.GetByIdInclude<Yasli>(yas => yas.YasliId == id, y => y.YakinTelefonlar, new { browserheader, userheader, apiheader }));
+            return Ok(await _yasliService.GetByIdWithDetailsAsync(id));
         }
 
         [HttpPost]
@@ -43,31 +50,7 @@ namespace BakimHizmetleri.Web.Controllers
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
 
-            var yasli = new Yasli
-            {
-                YasliAdi = dto.YasliAdi,
-                YasliSoyadi = dto.YasliSoyadi,
-                TcKimlikNum = dto.TcKimlikNum,
-                Cinsiyet = dto.Cinsiyet,
-                DogumTarihi = dto.DogumTarihi,
-                KangrupId = dto.KangrupId,
-                Adres = dto.Adres,
-                YasliYas = dto.YasliYas,
-                YasamDurumu = dto.YasamDurumu,
-                HareketlilikDurumu = dto.HareketlilikDurumu,
-                YakinTelefonlar = dto.YakinTelefonlar?.Select(y => new YakinTelefon
-                {
-                    YakinlikDerecesi = y.YakinlikDerecesi,
-                    TelefonNumarasi = y.TelefonNumarasi
-                }).ToList() ?? new List<YakinTelefon>()
-            };
-            
-            await BakimDbContext.InsertAsync("Yasli", yasli, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            });
+            await _yasliService.CreateAsync(dto);
             return Ok("Kayıt tamamlandı!!");
         }
 
@@ -78,31 +61,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            var yasli = new Yasli
-            {
-                YasliAdi = dto.YasliAdi,
-                YasliSoyadi = dto.YasliSoyadi,
-                TcKimlikNum = dto.TcKimlikNum,
-                Cinsiyet = dto.Cinsiyet,
-                DogumTarihi = dto.DogumTarihi,
-                KangrupId = dto.KangrupId,
-                Adres = dto.Adres,
-                YasliYas = dto.YasliYas,
-                YasamDurumu = dto.YasamDurumu,
-                HareketlilikDurumu = dto.HareketlilikDurumu,
-                YakinTelefonlar = dto.YakinTelefonlar?.Select(y => new YakinTelefon
-                {
-                    YakinlikDerecesi = y.YakinlikDerecesi,
-                    TelefonNumarasi = y.TelefonNumarasi
-                }).ToList() ?? new List<YakinTelefon>()
-            };
-
-            await BakimDbContext.UpdateAsync("Yasli", id, yasli, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            });
+            await _yasliService.UpdateAsync(id, dto);
             return Ok("Kayıt güncellendi.");
         }
 
@@ -113,13 +72,14 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            await BakimDbContext.DeleteAsync("Yasli", id, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            });
+            await _yasliService.DeleteAsync(id);
             return Ok("Kayıt silindi.");
+        }
+
+        [HttpGet("{id}/randevular")]
+        public async Task<IActionResult> GetRandevular(int id, [FromServices] BakimHizmetleri.Services.IRandevuService randevuService)
+        {
+            return Ok(await randevuService.GetAllAsync(yasliId: id));
         }
 
         [HttpGet("search")]
@@ -129,12 +89,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.SearchYasliAsync(q, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliService.SearchAsync(q));
         }
 
         [HttpGet("istatistik/yasam")]
@@ -144,12 +99,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.GetYasamDurumuIstatistikAsync(new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliService.GetYasamDurumuIstatistikleriAsync());
         }
 
         [HttpGet("istatistik/hareket")]
@@ -159,12 +109,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.GetHareketDurumuIstatistikAsync(new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliService.GetHareketDurumuIstatistikleriAsync());
         }
 
         [HttpGet("istatistik/genel")]
@@ -174,12 +119,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            var istatistikler = await BakimDbContext.GetGenelIstatistiklerAsync(new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            });
+            var istatistikler = await _yasliService.GetGenelIstatistiklerAsync();
 
             return Ok(istatistikler);
         }
@@ -191,12 +131,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            await atamaService.GelecekHaftayaGrupAtamaYapAsync(new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            });
+            await atamaService.GelecekHaftayaGrupAtamaYapAsync();
 
             return Ok("Haftalık otomatik atama başarıyla tamamlandı.");
         }

@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Threading.Tasks;
-using BakimHizmetleri.Data.Context;
 using BakimHizmetleri.Models;
 using BakimHizmetleri.Models.DTOS.YasliDetayDto;
+using BakimHizmetleri.Services.IServices;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
@@ -12,6 +12,13 @@ namespace BakimHizmetleri.Web.Controllers
     [Route("api/[controller]")]
     public class YasliDetayController : ControllerBase
     {
+        private readonly IYasliDetayService _yasliDetayService;
+
+        public YasliDetayController(IYasliDetayService yasliDetayService)
+        {
+            _yasliDetayService = yasliDetayService;
+        }
+
         [HttpGet("yasli/{yasliId}")]
         public async Task<IActionResult> GetByYasliId(int yasliId)
         {
@@ -19,12 +26,15 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.GetYasliDetayByYasliIdAsync(yasliId, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            var detay = await _yasliDetayService.GetByYasliIdAsync(yasliId);
+            return Ok(detay == null ? new List<YasliDetayUpdateDto>() : new List<YasliDetayUpdateDto> { detay });
+        }
+
+        [HttpGet("{id}")]
+        public async Task<IActionResult> GetById(int id)
+        {
+            var detay = await _yasliDetayService.GetByIdAsync(id);
+            return detay == null ? NotFound() : Ok(detay);
         }
 
         // 🔹 DTO ile Create
@@ -35,23 +45,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            var yasliDetay = new YasliDetay
-            {
-                YasliId = dto.YasliId,
-                BeyinFonksiyon = dto.BeyinFonksiyon,
-                Hastaliklar = dto.Hastaliklar,
-                YemekDurumu = dto.YemekDurumu,
-                IcmeDurumu = dto.IcmeDurumu,
-                EngellilikRapor = dto.EngellilikRapor,
-                EngellilikOran = dto.EngellilikOran
-            };
-
-            await BakimDbContext.InsertAsync("YasliDetay", yasliDetay, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            });
+            await _yasliDetayService.CreateAsync(dto);
             return Ok("Yaşlı detayı başarıyla eklendi.");
         }
 
@@ -63,25 +57,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            var yasliDetay = new YasliDetay
-            {
-                YasliDetayId = dto.YasliDetayId,
-                YasliId = dto.YasliId,
-                BeyinFonksiyon = dto.BeyinFonksiyon,
-                Hastaliklar = dto.Hastaliklar,
-                YemekDurumu = dto.YemekDurumu,
-                IcmeDurumu = dto.IcmeDurumu,
-                EngellilikRapor = dto.EngellilikRapor,
-                EngellilikOran = dto.EngellilikOran
-            };
-
-            await BakimDbContext.UpdateAsync("YasliDetay", id, yasliDetay, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            });
-            return Ok("Yaşlı detayı başarıyla güncellendi.");
+            return Ok(await _yasliDetayService.UpdateAsync(id, dto));
         }
 
         [HttpDelete("{id}")]
@@ -91,12 +67,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            await BakimDbContext.DeleteAsync("YasliDetay", id, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            });
+            await _yasliDetayService.DeleteAsync(id);
             return Ok("Yaşlı detayı başarıyla silindi.");
         }
 
@@ -107,12 +78,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.GetYasliDetayBeyinFonksiyonIstatistikAsync(new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliDetayService.GetBeyinFonksiyonIstatistikleriAsync());
         }
 
         [HttpGet("istatistik/beslenme")]
@@ -122,12 +88,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.GetYasliDetayBeslenmeIstatistikAsync(new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliDetayService.GetBeslenmeDurumuIstatistikleriAsync());
         }
 
         [HttpGet("istatistik/hastalik")]
@@ -137,12 +98,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.GetYasliDetayHastalikIstatistikAsync(new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliDetayService.GetHastalikIstatistikleriAsync());
         }
 
         // Arama işlevleri
@@ -153,12 +109,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.SearchYasliDetayByHastalikAsync(hastalik, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliDetayService.GetByHastalikAsync(hastalik));
         }
 
         [HttpGet("arama/beslenme/{durum}")]
@@ -168,12 +119,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.SearchYasliDetayByYemekDurumuAsync(durum, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliDetayService.GetByBeslenmeDurumuAsync(durum));
         }
 
         [HttpGet("arama/beyin/{durum}")]
@@ -183,12 +129,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.SearchYasliDetayByBeyinFonksiyonAsync(durum, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliDetayService.GetByBeyinFonksiyonDurumuAsync(durum));
         }
 
         [HttpGet("arama/engelli/{raporVarMi}")]
@@ -198,12 +139,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.SearchYasliDetayByEngellilikRaporuAsync(raporVarMi, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliDetayService.GetByEngellilikDurumuAsync(raporVarMi));
         }
 
         [HttpGet("arama/engellilikorani")]
@@ -213,12 +149,7 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.SearchYasliDetayByEngellilikOranAsync(min, max, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            return Ok(await _yasliDetayService.GetByEngellilikOraniAsync(min, max));
         }
     }
 }

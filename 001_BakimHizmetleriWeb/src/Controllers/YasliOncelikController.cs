@@ -1,8 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
-using BakimHizmetleri.Data;
-using BakimHizmetleri.Data.Context;
 using BakimHizmetleri.Models;
+using BakimHizmetleri.Services.Interfaces;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
@@ -12,6 +11,13 @@ namespace BakimHizmetleri.Web.Controllers
     [Route("api/[controller]")]
     public class YasliOncelikController : ControllerBase
     {
+        private readonly IYasliOncelikService _yasliOncelikService;
+
+        public YasliOncelikController(IYasliOncelikService yasliOncelikService)
+        {
+            _yasliOncelikService = yasliOncelikService;
+        }
+
         // GET: api/YasliOncelik
         [HttpGet]
         public async Task<IActionResult> GetAll()
@@ -19,7 +25,7 @@ namespace BakimHizmetleri.Web.Controllers
             var browserheader = HttpContext.Request.Headers["Browser-Session-Id"].FirstOrDefault() ?? "";
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
-            return Ok(await BakimDbContext.GetAll<YasliOncelik>(y => y.YasliId, new { browserheader, userheader, apiheader }));
+            return Ok(await _yasliOncelikService.GetAllAsync());
         }
 
 
@@ -30,12 +36,9 @@ namespace BakimHizmetleri.Web.Controllers
             var userheader = HttpContext.Request.Headers["User-Session-Id"].FirstOrDefault() ?? "";
             var apiheader = HttpContext.Request.Headers["Controller-Debug-Session-Id"].FirstOrDefault() ?? "";
 
-            return Ok(await BakimDbContext.HesaplaVeKaydetOncelikAsync(yasliId, new
-            {
-                browserheader,
-                userheader,
-                apiheader
-            }));
+            var hesaplama = await _yasliOncelikService.YasliOncelikHesaplama(yasliId);
+            return Ok(await _yasliOncelikService.YeniDegerlendirmeOlusturAsync(
+                yasliId, hesaplama.HesaplananPuan, hesaplama.YeniKategori, hesaplama.Aciklama));
         }
     }
 }

@@ -22,6 +22,12 @@ public class YasliDetayService : IYasliDetayService
         _yasliOncelikService = yasliOncelikService;
     }
 
+    public async Task<YasliDetayUpdateDto?> GetByIdAsync(int id)
+    {
+        var detay = await _unitOfWork.YasliDetay.GetByIdAsync(id);
+        return detay?.ToUpdateDto();
+    }
+
     /// <summary>
     /// Returns null when the person has no detail record, and only the first match when there are
     /// several.

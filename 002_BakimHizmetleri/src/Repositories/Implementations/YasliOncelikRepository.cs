@@ -24,6 +24,15 @@ namespace BakimHizmetleri.Repositories.Implementations
                 .FirstOrDefaultAsync();
         }
 
+        // Yaşlının tüm değerlendirmeleri (en yeni önce)
+        public async Task<IEnumerable<YasliOncelik>> GetOncelikGecmisiByYasliIdAsync(int yasliId)
+        {
+            return await _dbSet
+                .Where(yo => yo.YasliId == yasliId)
+                .OrderByDescending(yo => yo.DegerlendirmeTarihi)
+                .ToListAsync();
+        }
+
         // Öncelik kategorisine göre
         public async Task<IEnumerable<YasliOncelik>> GetByOncelikKategorisiAsync(int oncelikKategorisi)
         {
