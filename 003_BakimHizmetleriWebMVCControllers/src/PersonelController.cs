@@ -230,7 +230,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
         {
             if (string.IsNullOrWhiteSpace(q))
                 return RedirectToAction(nameof(Index));
-            var personeller = await _httpClient.GetFromJsonAsync<List<PersonelDto>>($"api/personel/search?q={Uri.EscapeDataString(q)}");
+            var personeller = await _httpClient.GetFromJsonAsync<List<PersonelListDto>>($"api/personel/search?q={Uri.EscapeDataString(q)}");
             return View("Index", personeller);
         }
 

@@ -7,19 +7,19 @@ namespace BakimHizmetleri.WebMVC.Controllers
     public class YasliController : Controller
     {
         private readonly HttpClient _httpClient;
-        private const string ApiBaseUrl = "https://localhost:7204/api"; // API'nin çalıştığı adres
+        private const string ApiBaseUrl = "https://localhost:7204/api/"; // API'nin çalıştığı adres
         public YasliController(IHttpClientFactory httpClientFactory)
         {
             _httpClient = httpClientFactory.CreateClient("Default");
-            // The base has no trailing slash, so a relative path replaces its last segment.
-            // "api/yasli" therefore ends up under a single "/api".
+            // The base ends with a slash, so a relative path such as "yasli/5" is resolved under
+            // "/api/".
             _httpClient.BaseAddress = new Uri(ApiBaseUrl);
         }
         public async Task<IActionResult> Index()
         {
             try
             {
-                var yaslilar = await _httpClient.GetFromJsonAsync<List<YasliListDto>>("api/yasli");
+                var yaslilar = await _httpClient.GetFromJsonAsync<List<YasliListDto>>("yasli");
                 return View(yaslilar);
             }
             catch (Exception ex)
@@ -27,7 +27,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
                 // The exception text is shown to the user. An empty list is passed so the view
                 // still renders.
                 TempData["Error"] = $"Yaşlı listesi alınırken bir hata oluştu: {ex.Message}";
-                return View(new List<YasliDto>());
+                return View(new List<YasliListDto>());
             }
         }
         public async Task<IActionResult> Details(int id)
@@ -99,7 +99,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
                 return RedirectToAction(nameof(Index));
             // Escaping keeps spaces, '&' or '#' in the search text inside the q parameter. Results
             // are shown with the Index view.
-            var yaslilar = await _httpClient.GetFromJsonAsync<List<YasliDto>>($"yasli/search?q={Uri.EscapeDataString(q)}");
+            var yaslilar = await _httpClient.GetFromJsonAsync<List<YasliListDto>>($"yasli/search?q={Uri.EscapeDataString(q)}");
             return View("Index", yaslilar);
         }
         public async Task<IActionResult> Istatistikler()

@@ -11,7 +11,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
     public class YasliDetayController : Controller
     {
         private readonly HttpClient _httpClient;
-        private const string ApiBaseUrl = "https://localhost:7204/api";
+        private const string ApiBaseUrl = "https://localhost:7204/api/";
 
         public YasliDetayController(IHttpClientFactory httpClientFactory)
         {

@@ -2,9 +2,11 @@ using System.ComponentModel.DataAnnotations;
 
 namespace BakimHizmetleri.Models.DTOS.YasliDetayDto
 {
-    public class YasliDetayDto : YasliDetayCreateDto
+    /// <summary>
+    /// The record as read. It has the update form's members, so one view serves both.
+    /// </summary>
+    public class YasliDetayDto : YasliDetayUpdateDto
     {
-        public int ID { get; set; }
     }
 
     public class YasliDetayUpdateDto : YasliDetayCreateDto
