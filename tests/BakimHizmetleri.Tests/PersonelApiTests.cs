@@ -36,11 +36,13 @@ namespace BakimHizmetleri.Tests
             GeciciSifre = "Gecici123"
         };
 
-        private async Task<PersonelDto> Ekle(PersonelCreateDto dto)
+        public static async Task<PersonelDto> Ekle(HttpClient client, PersonelCreateDto dto)
         {
-            (await _client.PostAsJsonAsync("api/personel", dto)).EnsureSuccessStatusCode();
-            return await _client.GetFromJsonAsync<PersonelDto>($"api/personel/email/{dto.Email}");
+            (await client.PostAsJsonAsync("api/personel", dto)).EnsureSuccessStatusCode();
+            return await client.GetFromJsonAsync<PersonelDto>($"api/personel/email/{dto.Email}");
         }
+
+        private Task<PersonelDto> Ekle(PersonelCreateDto dto) => Ekle(_client, dto);
 
         private Task<HttpResponseMessage> Giris(string email, string sifre) =>
             _client.PostAsJsonAsync("api/personel/login", new PersonelLoginDto { Email = email, Sifre = sifre });

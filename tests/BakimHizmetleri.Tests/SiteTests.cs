@@ -70,18 +70,11 @@ namespace BakimHizmetleri.Tests
             return (dto, await YasliApiTests.YasliEkle(_api, dto));
         }
 
-        private async Task<int> DetayEkle(int yasliId, string beyin)
-        {
-            (await _api.PostAsJsonAsync("api/yaslidetay", new YasliDetayCreateDto { YasliId = yasliId, BeyinFonksiyonDurumu = beyin })).EnsureSuccessStatusCode();
-            return (await _api.GetFromJsonAsync<List<YasliDetayDto>>($"api/yaslidetay/yasli/{yasliId}")).Single().ID;
-        }
+        private async Task<int> DetayEkle(int yasliId, string beyin) =>
+            (await YasliApiTests.DetayEkle(_api, new YasliDetayCreateDto { YasliId = yasliId, BeyinFonksiyonDurumu = beyin })).ID;
 
-        private async Task<PersonelDto> PersonelEkle(string bolge = "Kadıköy")
-        {
-            var dto = PersonelApiTests.YeniPersonel("Doktor", bolge);
-            (await _api.PostAsJsonAsync("api/personel", dto)).EnsureSuccessStatusCode();
-            return await _api.GetFromJsonAsync<PersonelDto>($"api/personel/email/{dto.Email}");
-        }
+        private Task<PersonelDto> PersonelEkle(string bolge = "Kadıköy") =>
+            PersonelApiTests.Ekle(_api, PersonelApiTests.YeniPersonel("Doktor", bolge));
 
         [Fact]
         public async Task YasliListesi_AndSearch()

@@ -49,11 +49,13 @@ namespace BakimHizmetleri.Tests
 
         private Task<int> YasliEkle(YasliCreateDto dto) => YasliEkle(_client, dto);
 
-        private async Task<YasliDetayDto> DetayEkle(YasliDetayCreateDto dto)
+        public static async Task<YasliDetayDto> DetayEkle(HttpClient client, YasliDetayCreateDto dto)
         {
-            (await _client.PostAsJsonAsync("api/yaslidetay", dto)).EnsureSuccessStatusCode();
-            return (await _client.GetFromJsonAsync<List<YasliDetayDto>>($"api/yaslidetay/yasli/{dto.YasliId}")).Single();
+            (await client.PostAsJsonAsync("api/yaslidetay", dto)).EnsureSuccessStatusCode();
+            return (await client.GetFromJsonAsync<List<YasliDetayDto>>($"api/yaslidetay/yasli/{dto.YasliId}")).Single();
         }
+
+        private Task<YasliDetayDto> DetayEkle(YasliDetayCreateDto dto) => DetayEkle(_client, dto);
 
         private async Task<YasliOncelikDto> HesaplaVeKaydet(int yasliId) =>
             await (await _client.PostAsync($"api/yaslioncelik/hesapla-ve-kaydet/{yasliId}", null)).Content.ReadFromJsonAsync<YasliOncelikDto>();
