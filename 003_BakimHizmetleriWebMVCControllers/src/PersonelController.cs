@@ -100,7 +100,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
         // Personel Detayı
         public async Task<IActionResult> Details(int id)
         {
-            var personel = await _httpClient.GetFromJsonAsync<PersonelDto>($"api/personel/{id}");
+            var personel = await _httpClient.GetFromJsonOrNullAsync<PersonelDto>($"api/personel/{id}");
             if (personel == null) return NotFound();
             return View(personel);
         }
@@ -160,7 +160,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
         // Personel Düzenleme Sayfası
         public async Task<IActionResult> Edit(int id)
         {
-            var personel = await _httpClient.GetFromJsonAsync<PersonelDto>($"api/personel/{id}");
+            var personel = await _httpClient.GetFromJsonOrNullAsync<PersonelDto>($"api/personel/{id}");
             if (personel == null) return NotFound();
             var updateDto = new PersonelUpdateDto
             {
@@ -206,7 +206,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
         // Personel Silme Sayfası
         public async Task<IActionResult> Delete(int id)
         {
-            var personel = await _httpClient.GetFromJsonAsync<PersonelDto>($"api/personel/{id}");
+            var personel = await _httpClient.GetFromJsonOrNullAsync<PersonelDto>($"api/personel/{id}");
             if (personel == null) return NotFound();
             return View(personel);
         }

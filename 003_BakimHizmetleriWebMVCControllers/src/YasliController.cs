@@ -32,7 +32,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
         }
         public async Task<IActionResult> Details(int id)
         {
-            var yasli = await _httpClient.GetFromJsonAsync<YasliDto>($"yasli/{id}");
+            var yasli = await _httpClient.GetFromJsonOrNullAsync<YasliDto>($"yasli/{id}");
             if (yasli == null)
                 return NotFound();
             return View(yasli);
@@ -58,7 +58,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
         }
         public async Task<IActionResult> Edit(int id)
         {
-            var yasli = await _httpClient.GetFromJsonAsync<YasliDto>($"yasli/{id}");
+            var yasli = await _httpClient.GetFromJsonOrNullAsync<YasliDto>($"yasli/{id}");
             if (yasli == null)
                 return NotFound();
             return View(yasli);
@@ -78,7 +78,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
         }
         public async Task<IActionResult> Delete(int id)
         {
-            var yasli = await _httpClient.GetFromJsonAsync<YasliDto>($"yasli/{id}");
+            var yasli = await _httpClient.GetFromJsonOrNullAsync<YasliDto>($"yasli/{id}");
             if (yasli == null)
                 return NotFound();
             return View(yasli);

@@ -38,7 +38,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
 
         public async Task<IActionResult> Details(int id)
         {
-            var detay = await _httpClient.GetFromJsonAsync<YasliDetayDto>($"yaslidetay/{id}");
+            var detay = await _httpClient.GetFromJsonOrNullAsync<YasliDetayDto>($"yaslidetay/{id}");
             if (detay == null)
                 return NotFound();
             return View(detay);
@@ -95,7 +95,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
 
         public async Task<IActionResult> Edit(int id)
         {
-            var detay = await _httpClient.GetFromJsonAsync<YasliDetayDto>($"yaslidetay/{id}");
+            var detay = await _httpClient.GetFromJsonOrNullAsync<YasliDetayDto>($"yaslidetay/{id}");
             if (detay == null)
                 return NotFound();
             return View(detay);
@@ -122,7 +122,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
 
         public async Task<IActionResult> Delete(int id)
         {
-            var detay = await _httpClient.GetFromJsonAsync<YasliDetayDto>($"yaslidetay/{id}");
+            var detay = await _httpClient.GetFromJsonOrNullAsync<YasliDetayDto>($"yaslidetay/{id}");
             if (detay == null)
                 return NotFound();
             return View(detay);
@@ -134,7 +134,7 @@ namespace BakimHizmetleri.WebMVC.Controllers
         {
             // Read before deleting because the record cannot be fetched once it is gone. If it is
             // missing or the delete fails, the redirect carries an error instead.
-            var detay = await _httpClient.GetFromJsonAsync<YasliDetayDto>($"yaslidetay/{id}");
+            var detay = await _httpClient.GetFromJsonOrNullAsync<YasliDetayDto>($"yaslidetay/{id}");
             int? yasliId = detay?.YasliId;
             var response = await _httpClient.DeleteAsync($"yaslidetay/{id}");
             if (response.IsSuccessStatusCode && yasliId.HasValue)

@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 namespace BakimHizmetleri.Models
 {
     /// <summary>
-    /// Staff member. SifreHash and Salt fit the pair PasswordHelper.HashPassword returns: 48 and 24
+    /// Staff member. SifreHash and Salt fit the pair PasswordHelper.HashPassword returns: 64 and 24
     /// Base64 characters, well under 255.
     /// </summary>
     public class Personel

@@ -28,7 +28,8 @@ namespace BakimHizmetleri.Services
             foreach (var yasli in yaslilar)
             {
                 var doktorlar = personeller.Where(p => p.Unvan == "Doktor").ToList();
-                if (doktorlar.Any())
+                // An elder who already has an active doctor assignment gets no second one.
+                if (doktorlar.Any() && !_context.PersonelYasli.Any(py => py.YasliId == yasli.YasliId && py.Unvan == "Doktor" && py.Aktif))
                 {
                     // Ordering by a fresh Guid picks a random doctor.
                     var secilenDoktor = doktorlar.OrderBy(x => Guid.NewGuid()).First();
@@ -140,8 +141,16 @@ namespace BakimHizmetleri.Services
             };
             _context.Randevular.Add(randevu);
             // Each appointment is saved on its own, so an exception here comes from this single
-            // row.
-            await _context.SaveChangesAsync();
+            // row; it stops being tracked, so that later saves do not retry it.
+            try
+            {
+                await _context.SaveChangesAsync();
+            }
+            catch
+            {
+                _context.Entry(randevu).State = EntityState.Detached;
+                throw;
+            }
         }
 
         // Gelecek haftanın pazartesisinden itibaren tüm aktif yaşlılara atama
@@ -168,6 +177,7 @@ namespace BakimHizmetleri.Services
         {
             var personeller = _context.Personeller.Where(p => p.Aktif).ToList();
             string[] unvanlar = { "Doktor", "Hemşire", "Ev Hizmeti" };
+            int hataSayisi = 0;
             foreach (var yasli in yaslilar)
             {
                 // The newest evaluation's category decides visit frequency; a null or empty list
@@ -180,17 +190,22 @@ namespace BakimHizmetleri.Services
                     {
                         // Otomatik randevu tarihi belirle ve sık sık ekle
                         int siklikGun = GetRandevuSikligiGun(unvan, oncelikKategorisi);
-                        var ilkRandevuTarihi = haftaBasi;
+                        // An earlier week's run may have planned this month's visits already:
+                        // they go on one interval after the last one planned from haftaBasi on.
+                        var sonRandevu = await _context.Randevular
+                            .Where(r => r.YasliId == yasli.YasliId && r.RandevuTuru == $"{unvan} Ziyareti" && r.RandevuTarihi >= haftaBasi)
+                            .MaxAsync(r => (DateTime?)r.RandevuTarihi);
+                        var ilkRandevuTarihi = sonRandevu?.AddDays(siklikGun) ?? haftaBasi;
                         // Visits stop at the end of haftaBasi's month even if the week runs past
                         // it. aySonu is midnight at the start of the last day, so a haftaBasi with
                         // a later time of day gets no visit on that day.
-                        var aySonu = new DateTime(ilkRandevuTarihi.Year, ilkRandevuTarihi.Month, DateTime.DaysInMonth(ilkRandevuTarihi.Year, ilkRandevuTarihi.Month));
+                        var aySonu = new DateTime(haftaBasi.Year, haftaBasi.Month, DateTime.DaysInMonth(haftaBasi.Year, haftaBasi.Month));
 
                         var randevuTarihi = ilkRandevuTarihi;
                         while (randevuTarihi <= aySonu)
                         {
                             // A failed appointment is logged and the loop moves on to the next
-                            // date.
+                            // date; the failures are reported once the run is over.
                             try
                             {
                                 await RandevuOlusturAsync(
@@ -203,6 +218,7 @@ namespace BakimHizmetleri.Services
                             catch (Exception ex)
                             {
                                 Console.WriteLine($"Randevu oluşturulamadı! YasliId: {yasli.YasliId}, Unvan: {unvan}, Tarih: {randevuTarihi:yyyy-MM-dd}, Hata: {ex.Message}");
+                                hataSayisi++;
                             }
                             // Example: haftaBasi on the 10th of a 30-day month with a 7-day
                             // interval gives visits on the 10th, 17th and 24th; the 31st is past
@@ -212,6 +228,8 @@ namespace BakimHizmetleri.Services
                     }
                 }
             }
+            if (hataSayisi > 0)
+                throw new InvalidOperationException($"{hataSayisi} randevu oluşturulamadı.");
         }
     }
 }

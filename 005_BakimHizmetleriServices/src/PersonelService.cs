@@ -36,8 +36,7 @@ namespace BakimHizmetleri.Services
             var personel = await _unitOfWork.Personel.GetByIdAsync(id);
             if (personel == null) return null;
 
-            // Yas is the difference in calendar years only. A DogumTarihi in 1990 gives 35 for
-            // every day of 2025.
+            // Yas counts whole years, one less while this year's birthday is still ahead.
             return new PersonelDto
             {
                 PersonelId = personel.PersonelId,
@@ -45,7 +44,7 @@ namespace BakimHizmetleri.Services
                 Ad = personel.Ad,
                 Soyad = personel.Soyad,
                 DogumTarihi = personel.DogumTarihi,
-                Yas = DateTime.Now.Year - personel.DogumTarihi.Year,
+                Yas = YasliHelper.YasHesapla(personel.DogumTarihi),
                 Cinsiyet = personel.Cinsiyet,
                 Telefon = personel.Telefon,
                 Email = personel.Email,
@@ -78,7 +77,7 @@ namespace BakimHizmetleri.Services
                 Ad = personel.Ad,
                 Soyad = personel.Soyad,
                 DogumTarihi = personel.DogumTarihi,
-                Yas = DateTime.Now.Year - personel.DogumTarihi.Year,
+                Yas = YasliHelper.YasHesapla(personel.DogumTarihi),
                 Cinsiyet = personel.Cinsiyet,
                 Telefon = personel.Telefon,
                 Email = personel.Email,
@@ -111,7 +110,7 @@ namespace BakimHizmetleri.Services
                 Ad = personel.Ad,
                 Soyad = personel.Soyad,
                 DogumTarihi = personel.DogumTarihi,
-                Yas = DateTime.Now.Year - personel.DogumTarihi.Year,
+                Yas = YasliHelper.YasHesapla(personel.DogumTarihi),
                 Cinsiyet = personel.Cinsiyet,
                 Telefon = personel.Telefon,
                 Email = personel.Email,
@@ -547,6 +546,10 @@ namespace BakimHizmetleri.Services
 
                 // İlk giriş zaten yapılmış mı kontrol et
                 if (personel.IlkGirisYapildi) return false;
+
+                // Password change and reset ask for a strong password too.
+                if (!PasswordHelper.IsStrongPassword(firstLoginDto.YeniSifre))
+                    return false;
 
                 // Yeni şifreyi set et
                 var (hash, salt) = PasswordHelper.HashPassword(firstLoginDto.YeniSifre);

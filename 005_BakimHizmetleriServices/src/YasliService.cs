@@ -3,6 +3,7 @@ using BakimHizmetleri.Data.Repository.IRepository;
 using BakimHizmetleri.Models;
 using BakimHizmetleri.Models.DTOS.YasliDto;
 using BakimHizmetleri.Models.DTOS.YasliOncelikDto;
+using BakimHizmetleri.Models.Helpers;
 using BakimHizmetleri.Services.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -216,7 +217,7 @@ public class YasliService : IYasliService
             PasifYasliSayisi = yaslilar.Count() - aktifYaslilar.Count(),
             YasamDurumuDagilimi = yasamDurumuStats,
             HareketDurumuDagilimi = hareketDurumuStats,
-            OrtalamaYas = yaslilar.Any() ? yaslilar.Average(y => DateTime.Now.Year - y.DogumTarihi.Year) : 0
+            OrtalamaYas = yaslilar.Any() ? yaslilar.Average(y => YasliHelper.YasHesapla(y.DogumTarihi)) : 0
         };
     }
 

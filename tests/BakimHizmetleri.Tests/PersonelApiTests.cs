@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Security.Cryptography;
 using BakimHizmetleri.Models.DTOS.PersonelDto;
 using BakimHizmetleri.Models.Helpers;
 using Microsoft.EntityFrameworkCore;
@@ -69,6 +70,8 @@ namespace BakimHizmetleri.Tests
             var personel = await db.Personeller.SingleAsync(p => p.Email == dto.Email);
             Assert.NotEqual(dto.GeciciSifre, personel.SifreHash);
             Assert.True(PasswordHelper.VerifyPassword(dto.GeciciSifre, personel.SifreHash, personel.Salt));
+            Assert.Equal(Rfc2898DeriveBytes.Pbkdf2(dto.GeciciSifre, Convert.FromBase64String(personel.Salt), 600000, HashAlgorithmName.SHA256, 32),
+                Convert.FromBase64String(personel.SifreHash)[16..]);
         }
 
         [Fact]
@@ -117,6 +120,7 @@ namespace BakimHizmetleri.Tests
             Assert.Single(await _client.GetFromJsonAsync<List<PersonelListDto>>($"api/personel/filter?CalismaBolgesi={bolge}&MinYas=30"));
             Assert.Empty(await _client.GetFromJsonAsync<List<PersonelListDto>>($"api/personel/filter?CalismaBolgesi={bolge}&MinYas=31"));
             Assert.Empty(await _client.GetFromJsonAsync<List<PersonelListDto>>($"api/personel/filter?CalismaBolgesi={bolge}&MaxYas=29"));
+            Assert.Single(await _client.GetFromJsonAsync<List<PersonelListDto>>($"api/personel/filter?CalismaBolgesi={bolge}&MaxYas=30"));
         }
 
         [Fact]
@@ -196,6 +200,10 @@ namespace BakimHizmetleri.Tests
 
             Assert.Equal(HttpStatusCode.OK, (await Giris(dto.Email, "Yeni12345")).StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, (await Giris(dto.Email, dto.GeciciSifre)).StatusCode);
+
+            var zayif = await IlkGirisYapmis("zayif");
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Giris(zayif.Email, "zayif")).StatusCode);
+            Assert.Contains("İlk giriş", await (await Giris(zayif.Email, zayif.GeciciSifre)).Content.ReadAsStringAsync());
         }
 
         [Fact]
@@ -295,6 +303,16 @@ namespace BakimHizmetleri.Tests
         public void IsStrongPassword_NeedsEightCharsUpperLowerDigit(string sifre, bool beklenen)
         {
             Assert.Equal(beklenen, PasswordHelper.IsStrongPassword(sifre));
+        }
+
+        [Fact]
+        public void VerifyPassword_TakesHashesStoredWithEarlierSha1Constants()
+        {
+            var salt = RandomNumberGenerator.GetBytes(16);
+            var eski = Convert.ToBase64String(salt.Concat(Rfc2898DeriveBytes.Pbkdf2("Gecici123", salt, 10000, HashAlgorithmName.SHA1, 20)).ToArray());
+
+            Assert.True(PasswordHelper.VerifyPassword("Gecici123", eski, Convert.ToBase64String(salt)));
+            Assert.False(PasswordHelper.VerifyPassword("Gecici124", eski, Convert.ToBase64String(salt)));
         }
 
         [Fact]

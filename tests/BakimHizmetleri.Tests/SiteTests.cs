@@ -204,6 +204,14 @@ namespace BakimHizmetleri.Tests
         }
 
         [Fact]
+        public async Task PagesOfMissingRecords_AnswerNotFound()
+        {
+            foreach (var sayfa in new[] { "Personel", "Yasli", "YasliDetay" })
+                foreach (var eylem in new[] { "Details", "Edit", "Delete" })
+                    Assert.Equal(HttpStatusCode.NotFound, (await _site.GetAsync($"/{sayfa}/{eylem}/999999")).StatusCode);
+        }
+
+        [Fact]
         public async Task PersonelEkle_FromForm()
         {
             var dto = PersonelApiTests.YeniPersonel();

@@ -193,11 +193,8 @@ namespace BakimHizmetleri.Tests
         [InlineData(1, 30, 30, 14)]
         public async Task Haftalik_VisitIntervalFollowsTitleAndCategory(int kategori, int doktor, int hemsire, int evHizmeti)
         {
-            foreach (var unvan in new[] { "Doktor", "Hemşire", "Ev Hizmeti" })
-                (await _client.PostAsJsonAsync("api/personel", PersonelApiTests.YeniPersonel(unvan))).EnsureSuccessStatusCode();
-            var id = await YasliEkle(YeniYasli());
+            var (id, yasli) = await UnvanlarVeYasli(kategori);
             var haftaBasi = new DateTime(2031, kategori, 1);
-            var yasli = new Yasli { YasliId = id, YasliOncelikler = { new YasliOncelik { OncelikKategorisi = kategori } } };
 
             await Servis<PersonelAtamaService>().HaftalikOtomatikAtamaAsync(new[] { yasli }, haftaBasi);
 
@@ -205,6 +202,47 @@ namespace BakimHizmetleri.Tests
             var gunSayisi = DateTime.DaysInMonth(2031, kategori);
             foreach (var (tur, aralik) in new[] { ("Doktor", doktor), ("Hemşire", hemsire), ("Ev Hizmeti", evHizmeti) })
                 Assert.Equal((gunSayisi - 1) / aralik + 1, randevular.Count(r => r.RandevuTuru == tur + " Ziyareti"));
+        }
+
+        private async Task<(int, Yasli)> UnvanlarVeYasli(int kategori)
+        {
+            foreach (var unvan in new[] { "Doktor", "Hemşire", "Ev Hizmeti" })
+                (await _client.PostAsJsonAsync("api/personel", PersonelApiTests.YeniPersonel(unvan))).EnsureSuccessStatusCode();
+            var id = await YasliEkle(YeniYasli());
+            return (id, new Yasli { YasliId = id, YasliOncelikler = { new YasliOncelik { OncelikKategorisi = kategori } } });
+        }
+
+        [Fact]
+        public async Task Haftalik_ConsecutiveWeeksOfAMonth_PlanNoVisitTwice()
+        {
+            var (id, yasli) = await UnvanlarVeYasli(4);
+
+            await Servis<PersonelAtamaService>().HaftalikOtomatikAtamaAsync(new[] { yasli }, new DateTime(2034, 5, 1));
+            await Servis<PersonelAtamaService>().HaftalikOtomatikAtamaAsync(new[] { yasli }, new DateTime(2034, 5, 8));
+
+            var randevular = await _client.GetFromJsonAsync<List<RandevuDto>>($"api/yasli/{id}/randevular");
+            Assert.Equal(new[] { 1, 8, 15, 22, 29 }, randevular.Where(r => r.RandevuTuru == "Doktor Ziyareti").Select(r => r.RandevuTarihi.Day).Order());
+            Assert.Equal(randevular.Count, randevular.Select(r => (r.RandevuTuru, r.RandevuTarihi)).Distinct().Count());
+        }
+
+        [Fact]
+        public async Task Haftalik_FailedAppointment_LaterOnesSaved_RunReportsFailure()
+        {
+            var (id, yasli) = await UnvanlarVeYasli(4);
+            using var db = _app.Db();
+            await db.Database.ExecuteSqlRawAsync("ALTER TABLE \"Randevular\" ADD CONSTRAINT test_tarih CHECK (\"RandevuTarihi\" <> '2033-03-08')");
+            try
+            {
+                await Assert.ThrowsAsync<InvalidOperationException>(() => Servis<PersonelAtamaService>().HaftalikOtomatikAtamaAsync(new[] { yasli }, new DateTime(2033, 3, 1)));
+            }
+            finally
+            {
+                await db.Database.ExecuteSqlRawAsync("ALTER TABLE \"Randevular\" DROP CONSTRAINT test_tarih");
+            }
+
+            var randevular = await _client.GetFromJsonAsync<List<RandevuDto>>($"api/yasli/{id}/randevular");
+            Assert.Equal(4, randevular.Count(r => r.RandevuTuru == "Doktor Ziyareti"));
+            Assert.Equal(11, randevular.Count(r => r.RandevuTuru == "Hemşire Ziyareti"));
         }
 
         [Fact]
@@ -338,6 +376,15 @@ namespace BakimHizmetleri.Tests
             await HesaplaVeKaydet(id);
 
             Assert.Equal(2, (await _client.GetFromJsonAsync<List<YasliOncelikDto>>("api/yaslioncelik")).Count(o => o.YasliId == id));
+        }
+
+        [Fact]
+        public async Task OncelikPuanAraligi_IncludesBothBounds()
+        {
+            var id = await YasliEkle(YeniYasli(86, "Tam Bağımlı", "Yalnız"));
+            await HesaplaVeKaydet(id);
+
+            Assert.Contains(await Servis<IUnitOfWork>().YasliOncelik.GetByOncelikPuanAraligi(8, 8), o => o.YasliId == id);
         }
 
         [Fact]

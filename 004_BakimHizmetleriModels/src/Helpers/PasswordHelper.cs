@@ -5,18 +5,21 @@ using System.Text;
 namespace BakimHizmetleri.Models.Helpers
 {
     /// <summary>
-    /// PBKDF2 hashing with a 16-byte salt, a 20-byte key and 10,000 iterations. Changing any of
-    /// these constants makes already stored hashes fail to verify.
+    /// PBKDF2 hashing with a 16-byte salt and a 32-byte SHA-256 key over 600,000 iterations.
+    /// Hashes stored earlier with a 20-byte SHA-1 key over 10,000 iterations are told apart by
+    /// their length and still verify with those constants.
     /// </summary>
     public static class PasswordHelper
     {
         private const int SaltSize = 16;
         /// <summary>
-        /// 20 bytes is the SHA-1 output size, and SHA-1 is the default hash for this
-        /// Rfc2898DeriveBytes constructor.
+        /// 32 bytes is the SHA-256 output size.
         /// </summary>
-        private const int HashSize = 20;
-        private const int Iterations = 10000;
+        private const int HashSize = 32;
+        private const int Iterations = 600000;
+        // Earlier hashes: SHA-1, the default hash of the Rfc2898DeriveBytes constructor without one
+        private const int EskiHashSize = 20;
+        private const int EskiIterations = 10000;
 
         // Şifre hash'leme
         public static (string HashedPassword, string Salt) HashPassword(string password)
@@ -33,14 +36,14 @@ namespace BakimHizmetleri.Models.Helpers
             }
 
             // PBKDF2 ile hash oluştur
-            using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, Iterations))
+            using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, Iterations, HashAlgorithmName.SHA256))
             {
                 byte[] hash = pbkdf2.GetBytes(HashSize);
 
                 // Salt ve hash'i birleştir
                 byte[] hashBytes = new byte[SaltSize + HashSize];
-                // Stored layout: bytes 0–15 hold the salt and bytes 16–35 the key. That is 36
-                // bytes, or 48 Base64 characters.
+                // Stored layout: bytes 0–15 hold the salt and bytes 16–47 the key. That is 48
+                // bytes, or 64 Base64 characters.
                 Array.Copy(salt, 0, hashBytes, 0, SaltSize);
                 Array.Copy(hash, 0, hashBytes, SaltSize, HashSize);
 
@@ -65,26 +68,30 @@ namespace BakimHizmetleri.Models.Helpers
                 byte[] salt = Convert.FromBase64String(storedSalt);
                 byte[] hashBytes = Convert.FromBase64String(storedHash);
 
+                // 36 bytes is a hash stored with the earlier SHA-1 constants
+                bool eski = hashBytes.Length == SaltSize + EskiHashSize;
+                int hashSize = eski ? EskiHashSize : HashSize;
+
                 // Hash'in hash kısmını al (ilk 16 byte salt, geri kalanı hash)
-                byte[] hash = new byte[HashSize];
-                // Skips the first SaltSize bytes. A stored hash shorter than 36 bytes throws here,
-                // and the catch turns that into false.
-                Array.Copy(hashBytes, SaltSize, hash, 0, HashSize);
+                byte[] hash = new byte[hashSize];
+                // Skips the first SaltSize bytes. A stored hash shorter than 48 bytes (other than
+                // an earlier 36-byte one) throws here, and the catch turns that into false.
+                Array.Copy(hashBytes, SaltSize, hash, 0, hashSize);
 
                 // Aynı salt ile hash oluştur
-                using (var pbkdf2 = new Rfc2898DeriveBytes(password, salt, Iterations))
+                using (var pbkdf2 = eski ? new Rfc2898DeriveBytes(password, salt, EskiIterations) : new Rfc2898DeriveBytes(password, salt, Iterations, HashAlgorithmName.SHA256))
                 {
-                    byte[] testHash = pbkdf2.GetBytes(HashSize);
+                    byte[] testHash = pbkdf2.GetBytes(hashSize);
 
                     // Hash'leri karşılaştır
-                    for (int i = 0; i < HashSize; i++)
+                    for (int i = 0; i < hashSize; i++)
                     {
                         if (hash[i] != testHash[i])
                             return false;
                     }
                 }
 
-                // Reached only if all 20 bytes match.
+                // Reached only if all key bytes match.
                 return true;
             }
             catch

@@ -668,9 +668,6 @@ namespace BakimHizmetleri.Services.Implementations
             aciklama.AppendLine();
             aciklama.AppendLine("=== ÖNEMLİ NOT ===");
             aciklama.AppendLine(oneri);
-            aciklama.AppendLine();
-            aciklama.AppendLine("=== ÖNEMLİ NOT ===");
-            aciklama.AppendLine(oneri);
 
             var sonOncelik = await _unitOfWork.YasliOncelik.GetGuncelOncelikByYasliIdAsync(yasli.YasliId);
             bool kategoriDegisti = sonOncelik == null || sonOncelik.OncelikKategorisi != kategori;

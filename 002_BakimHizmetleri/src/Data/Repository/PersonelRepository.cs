@@ -1,6 +1,7 @@
 using BakimHizmetleri.Data.Repository.IRepository;
 using BakimHizmetleri.Models;
 using BakimHizmetleri.Models.DTOS.PersonelDto;
+using BakimHizmetleri.Models.Helpers;
 using Microsoft.EntityFrameworkCore;
 
 namespace BakimHizmetleri.Data.Repository
@@ -80,14 +81,13 @@ namespace BakimHizmetleri.Data.Repository
 
             if (filter.MaxYas.HasValue)
             {
-                // Maximum age becomes an earliest birth date: with MaxYas 40, only staff born on
-                // or after today minus 40 years are kept.
-                var maxDate = DateTime.Now.AddYears(-filter.MaxYas.Value);
-                query = query.Where(p => p.DogumTarihi >= maxDate);
+                // Maximum age becomes a birth date bound: with MaxYas 40, only staff born after
+                // today minus 41 years are kept, so a 40-year-old stays in.
+                var maxDate = DateTime.Today.AddYears(-filter.MaxYas.Value - 1);
+                query = query.Where(p => p.DogumTarihi > maxDate);
             }
 
-            // Age here is a plain difference of years, so someone born late in one year counts as
-            // 1 from the first day of the next year.
+            // Age counts whole years, worked out in memory for each row of the result.
             var result = await query
                 .Select(p => new PersonelListDto
                 {
@@ -95,7 +95,7 @@ namespace BakimHizmetleri.Data.Repository
                     Ad = p.Ad,
                     Soyad = p.Soyad,
                     TCKimlikNo = p.TCKimlikNo,
-                    Yas = DateTime.Now.Year - p.DogumTarihi.Year,
+                    Yas = YasliHelper.YasHesapla(p.DogumTarihi),
                     Cinsiyet = p.Cinsiyet,
                     Telefon = p.Telefon,
                     Email = p.Email,
@@ -132,7 +132,7 @@ namespace BakimHizmetleri.Data.Repository
                 ErkekPersonelSayisi = personeller.Count(p => p.Cinsiyet == "E"),
                 KadinPersonelSayisi = personeller.Count(p => p.Cinsiyet == "K"),
                 BuAyGirisYapanPersonel = personeller.Count(p => p.SonGirisTarihi.HasValue && p.SonGirisTarihi.Value.Month == buAy && p.SonGirisTarihi.Value.Year == buYil),
-                OrtalamaYas = personeller.Any() ? personeller.Average(p => DateTime.Now.Year - p.DogumTarihi.Year) : 0,
+                OrtalamaYas = personeller.Any() ? personeller.Average(p => YasliHelper.YasHesapla(p.DogumTarihi)) : 0,
                 UnvanDagilimi = personeller.GroupBy(p => p.Unvan)
                     .ToDictionary(g => g.Key, g => g.Count()),
                 BolgeDagilimi = personeller.GroupBy(p => p.CalismaBolgesi)

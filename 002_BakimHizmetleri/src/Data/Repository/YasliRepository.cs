@@ -79,7 +79,7 @@ namespace BakimHizmetleri.Data.Repository
         public async Task<IEnumerable<Yasli>> GetByYasAraligi(int minYas, int maxYas)
         {
             // Ages are worked out from the local date with no time of day. For minYas 65 and
-            // maxYas 70, births from today minus 71 years up to today minus 65 years match, so
+            // maxYas 70, births after today minus 71 years up to today minus 65 years match, so
             // anyone who has turned 70 but not 71 is included.
             var bugun = DateTime.Now.Date;
             var maxDogumTarihi = bugun.AddYears(-minYas);
@@ -88,7 +88,7 @@ namespace BakimHizmetleri.Data.Repository
             return await _dbSet
                 .Include(y => y.YasliDetay)
                 .Include(y => y.YasliOncelikler)
-                .Where(y => y.DogumTarihi >= minDogumTarihi &&
+                .Where(y => y.DogumTarihi > minDogumTarihi &&
                            y.DogumTarihi <= maxDogumTarihi &&
                            y.Aktif)
                 .ToListAsync();

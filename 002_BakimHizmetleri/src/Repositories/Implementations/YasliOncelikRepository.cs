@@ -50,7 +50,7 @@ namespace BakimHizmetleri.Repositories.Implementations
             return await _dbSet
                 .Include(yo => yo.Yasli)
                 .Include(yo => yo.YasliDetay)
-                .Where(yo => yo.OncelikPuan > minPuan && yo.OncelikPuan < maxPuan)
+                .Where(yo => yo.OncelikPuan >= minPuan && yo.OncelikPuan <= maxPuan)
                 .OrderByDescending(yo => yo.OncelikPuan)
                 .ThenByDescending(yo => yo.DegerlendirmeTarihi)
                 .ToListAsync();
