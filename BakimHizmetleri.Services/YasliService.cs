@@ -177,7 +177,7 @@ public class YasliService : IYasliService
 
     public async Task<List<YasliListDto>> SearchAsync(string searchTerm)
     {
-        var yaslilar = await _unitOfWork.Yasli.SearcAsync(searchTerm);
+        var yaslilar = await _unitOfWork.Yasli.SearchAsync(searchTerm);
         return yaslilar.Select(y => y.ToListDto()).ToList();
     }
 

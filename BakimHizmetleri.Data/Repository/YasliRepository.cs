@@ -146,7 +146,7 @@ namespace BakimHizmetleri.Data.Repository
                 .ToListAsync();
         }
 
-        public async Task<IEnumerable<Yasli>> SearcAsync(string searchTerm)
+        public async Task<IEnumerable<Yasli>> SearchAsync(string searchTerm)
         {
 
             // A null, empty or whitespace term returns every active resident with details instead

@@ -13,6 +13,6 @@ namespace BakimHizmetleri.Data.Repository.IRepository
         Task<Dictionary<string, int>> GetHareketDurumuIstatistikleriAsync();
         Task<Dictionary<string, int>> GetYasamDurumuIstatistikleriAsync();
         Task<IEnumerable<Yasli>> GetYeniKayitlarAsync(int gunSayisi = 30);
-        Task<IEnumerable<Yasli>> SearcAsync(string searchTerm);
+        Task<IEnumerable<Yasli>> SearchAsync(string searchTerm);
     }
 }
