@@ -281,7 +281,7 @@ namespace BakimHizmetleri.Services.Implementations
         }
 
         // ANALİTİK VE RAPORLAMA
-        public async Task<double> GetOrtalamOncelikPuaniAsync(int yasliId)
+        public async Task<double> GetOrtalamaOncelikPuaniAsync(int yasliId)
         {
             var gecmis = await _unitOfWork.YasliOncelik.GetOncelikGecmisiByYasliIdAsync(yasliId);
             // Returns 0 when there is no history, so 0 cannot be told apart from a real average of
