@@ -239,6 +239,6 @@ public class YasliService : IYasliService
     {
         var yaslilar = await _unitOfWork.Yasli.GetAllWithDetailsAsync();
         var yasli = yaslilar.FirstOrDefault(y => y.YasliId == id);
-        return yasli?.ToDto()!;
+        return yasli?.ToDto();
     }
 }
